@@ -23,7 +23,7 @@ namespace ACT9Addin
 
 		private ActFramework m_ActFramework;	// ACT 9 SDK ActFramework object.
 		
-		private string m_MD5Hash;					// MD5 code of current logon user.
+		private string m_MD5Hash = string.Empty;					// MD5 code of current logon user.
 		
 		// Error member variables.
 		private string m_ErrorMessage;
@@ -427,9 +427,9 @@ namespace ACT9Addin
 				RetrieveFieldValue(theContact, "TBL_CONTACT.BUSINESS_COUNTRYNAME", out Fields.BUSINESS_COUNTRYNAME);
 				RetrieveFieldValue(theContact, "TBL_CONTACT.DEPARTMENT", out Fields.DEPARTMENT);
 				RetrieveFieldValue(theContact, "TBL_CONTACT.FAX_SUFFIX", out Fields.FAX_SUFFIX);
-				RetrieveFieldValue(theContact, "TBL_CONTACT.NAMESUFFIX", out Fields.NAMEPREFIX);
+				RetrieveFieldValue(theContact, "TBL_CONTACT.NAMESUFFIX", out Fields.NAMESUFFIX);
 				RetrieveFieldValue(theContact, "TBL_CONTACT.CATEGORY", out Fields.CATEGORY);
-				RetrieveFieldValue(theContact, "TBL_CONTACT.MOBILE_SUFFIX", out Fields.MOBILE_PHONE);
+				RetrieveFieldValue(theContact, "TBL_CONTACT.MOBILE_SUFFIX", out Fields.MOBILE_SUFFIX);
 				RetrieveFieldValue(theContact, "TBL_CONTACT.USER5", out Fields.USER5);
 				RetrieveFieldValue(theContact, "TBL_CONTACT.USER3", out Fields.USER3);
 				RetrieveFieldValue(theContact, "TBL_CONTACT.HOME_LINE1", out Fields.HOME_LINE1);
@@ -852,7 +852,7 @@ namespace ACT9Addin
 				AddFieldValue(newContact, "TBL_CONTACT.DEPARTMENT", Fields.DEPARTMENT);
 				AddFieldValue(newContact, "TBL_CONTACT.FAX_SUFFIX", Fields.FAX_SUFFIX);
 				AddFieldValue(newContact, "TBL_CONTACT.CATEGORY", Fields.CATEGORY);
-				AddFieldValue(newContact, "TBL_CONTACT.MOBILE_SUFFIX", Fields.MOBILE_PHONE);
+				AddFieldValue(newContact, "TBL_CONTACT.MOBILE_SUFFIX", Fields.MOBILE_SUFFIX);
 				AddFieldValue(newContact, "TBL_CONTACT.USER5", Fields.USER5);
 				AddFieldValue(newContact, "TBL_CONTACT.USER3", Fields.USER3);
 				AddFieldValue(newContact, "TBL_CONTACT.HOME_LINE1", Fields.HOME_LINE1);
