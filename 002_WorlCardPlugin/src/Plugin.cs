@@ -293,7 +293,7 @@ namespace WorlCard.Plugin
 
 		#region Misc private methods
 
-		private string GetPathFromRegistry()
+		internal static string GetPathFromRegistry()
 		{
 			RegistryKey hive = Registry.LocalMachine;
 			RegistryKey root = hive.OpenSubKey("SOFTWARE\\WorldCard60\\Main");

@@ -18,6 +18,7 @@ namespace Act.Framework
 		private Dictionary<Guid, Contact> m_Store;	// Saved contacts of the logged-on database.
 		private string m_UserName;					// Logged-on user.
 		private ContactManager m_Contacts;
+		private Act.Framework.Database.DatabaseManager m_Database = new Act.Framework.Database.DatabaseManager();
 
 		#endregion
 
@@ -34,6 +35,11 @@ namespace Act.Framework
 		public ContactManager Contacts
 		{
 			get { return m_Contacts; }
+		}
+
+		public Act.Framework.Database.DatabaseManager Database
+		{
+			get { return m_Database; }
 		}
 
 		public void LogOn(string padFile, string userName, string password)
