@@ -37,7 +37,7 @@ namespace Act.Framework.Contacts
 		// All saved contacts, as fresh copies. The stand-in keeps no sort order of its own.
 		public ContactList GetContacts(object sortCriteria)
 		{
-			return GetContactsByID(sortCriteria, new List<Guid>(m_Framework.Store.Keys).ToArray());
+			return GetContactsByID(sortCriteria, m_Framework.Store.Keys.ToArray());
 		}
 
 		// Fresh copies of the saved contacts among the given IDs; unknown IDs are left out.
