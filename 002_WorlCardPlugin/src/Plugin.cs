@@ -109,6 +109,9 @@ namespace WorlCard.Plugin
 			this.RemoveMenuItem(m_URN);
 			this.RemoveToolbarItem(CONTACT_DETAIL_TOOLBAR, m_URN);
 			this.RemoveToolbarItem(CONTACT_LIST_TOOLBAR, m_URN);
+
+			// AfterLogon subscribes again at the next logon.
+			m_ActApplication.ActFramework.Database.BeforeDatabaseLock -= new Act.Framework.Database.DatabaseLockHandler(BeforeDatabaseLock);
 		}
 
 		//This is called when the plugin detects that ACT! has logged into a database
@@ -309,6 +312,11 @@ namespace WorlCard.Plugin
 			catch
 			{
 				return string.Empty;
+			}
+			finally
+			{
+				// The key is released as soon as the value is read.
+				root.Close();
 			}
 		}
 
