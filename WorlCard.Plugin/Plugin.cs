@@ -126,11 +126,11 @@ namespace WorlCard.Plugin
 				this.RemoveMenuItem(m_URN);
 			this.AddMenuItem(m_URN, m_Text, m_ToolTip, commandBarControlClick);
 
-			if (this.ToolbarItemItemExists(CONTACT_DETAIL_TOOLBAR, m_URN))
+			if (this.ToolbarItemExists(CONTACT_DETAIL_TOOLBAR, m_URN))
 				this.RemoveToolbarItem(CONTACT_DETAIL_TOOLBAR, m_URN);
 			this.AddToolbarItem(CONTACT_DETAIL_TOOLBAR, m_URN, m_Text, m_ToolTip, commandBarControlClick);
 
-			if (this.ToolbarItemItemExists(CONTACT_LIST_TOOLBAR, m_URN))
+			if (this.ToolbarItemExists(CONTACT_LIST_TOOLBAR, m_URN))
 				this.RemoveToolbarItem(CONTACT_LIST_TOOLBAR, m_URN);
 			this.AddToolbarItem(CONTACT_LIST_TOOLBAR, m_URN, m_Text, m_ToolTip, commandBarControlClick);
 
@@ -168,11 +168,11 @@ namespace WorlCard.Plugin
 			// the registered command by which the host application can call us when the button is clicked on.
 			// The same URN is used for both the CommandBarButton and RegisterCommand.
 
-			CommandBarButton bookmarkCommandBarButton = null;
+			CommandBarButton commandBarButton = null;
 			// Without an icon the entry is text only; with one, the menu shows text and image.
 			if (m_Icon == null)
 			{
-				bookmarkCommandBarButton = new CommandBarButton(in_Text,
+				commandBarButton = new CommandBarButton(in_Text,
 					in_ToolTip,
 					null,
 					in_URN,
@@ -183,7 +183,7 @@ namespace WorlCard.Plugin
 			else
 			{
 
-				bookmarkCommandBarButton = new CommandBarButton(in_Text,
+				commandBarButton = new CommandBarButton(in_Text,
 					in_ToolTip,
 					null,
 					in_URN,
@@ -192,7 +192,7 @@ namespace WorlCard.Plugin
 					true);
 			}
 
-			if (null != bookmarkCommandBarButton)
+			if (null != commandBarButton)
 			{
 				// Get the parent menu control from the "Connected Menus" command bar. The parent URN is derived
 				// from the URN of the new item.
@@ -207,7 +207,7 @@ namespace WorlCard.Plugin
 
 				// And finally we can add the new command to the parent menu
 
-				commandBarControl.AddSubItem(bookmarkCommandBarButton);
+				commandBarControl.AddSubItem(commandBarButton);
 			}
 		}
 
@@ -240,11 +240,11 @@ namespace WorlCard.Plugin
 
 		private void AddToolbarItem(string in_ToolbarName, string in_URN, string in_Text, string in_ToolTip, CommandHandler in_Handler)
 		{
-			CommandBarButton bookmarkCommandBarButton = null;
+			CommandBarButton commandBarButton = null;
 			// Without an icon the toolbar button shows text; with one, it shows only the image.
 			if (m_Icon == null)
 			{
-				bookmarkCommandBarButton = new CommandBarButton(
+				commandBarButton = new CommandBarButton(
 					in_Text,
 					in_ToolTip,
 					null,
@@ -255,7 +255,7 @@ namespace WorlCard.Plugin
 			}
 			else
 			{
-				bookmarkCommandBarButton = new CommandBarButton(
+				commandBarButton = new CommandBarButton(
 					in_Text,
 					in_ToolTip,
 					null,
@@ -265,15 +265,15 @@ namespace WorlCard.Plugin
 					true);
 			}
 
-			if (null != bookmarkCommandBarButton)
+			if (null != commandBarButton)
 			{
 				// Register the command and add the item we created above to the ACT! toolbar
 				m_ActApplication.RegisterCommand(in_URN, in_Handler.Invoke, RegisterType.ShortMenu);
-				m_ActApplication.Explorer.CommandBarCollection[in_ToolbarName].ControlCollection.Add(bookmarkCommandBarButton);
+				m_ActApplication.Explorer.CommandBarCollection[in_ToolbarName].ControlCollection.Add(commandBarButton);
 			}
 		}
 
-		private bool ToolbarItemItemExists(string in_ToolbarName, string in_URN)
+		private bool ToolbarItemExists(string in_ToolbarName, string in_URN)
 		{
 			return m_ActApplication.Explorer.
 				CommandBarCollection[in_ToolbarName].
