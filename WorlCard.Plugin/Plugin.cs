@@ -307,7 +307,7 @@ namespace WorlCard.Plugin
 			{
 				// This looks up the value named "PATH". A missing value returns the empty default,
 				// and a value that is not a string fails the cast and is caught.
-				return (string)root.GetValue("Path".ToUpper(), string.Empty);
+				return (string)root.GetValue("PATH", string.Empty);
 			}
 			catch
 			{
@@ -323,22 +323,21 @@ namespace WorlCard.Plugin
 		private void ChangeLayout()
 		{
 			// Change default layout view
-			Act.UI.Designer.Layout.UILayoutDesignerManager uILayoutDesignerManager = m_ActApplication.UILayoutDesignerManager;
+			Act.UI.Designer.Layout.UILayoutDesignerManager layoutDesignerManager = m_ActApplication.UILayoutDesignerManager;
 			// Only the file name without its extension is compared, using a case-insensitive
 			// suffix match.
-			string fileName = Path.GetFileNameWithoutExtension(uILayoutDesignerManager.GetCurrentLayout(LayoutDesigner.LayoutType.Contact).fileName);
+			string fileName = Path.GetFileNameWithoutExtension(layoutDesignerManager.GetCurrentLayout(LayoutDesigner.LayoutType.Contact).fileName);
 			// Only change if the current layout is not World Card
 			if (!fileName.EndsWith("WorldCard", StringComparison.CurrentCultureIgnoreCase))
 			{
 				// Walk the available layouts to find the WorldCard layout
-				LayoutDesigner.LayoutFileInfo[] availableLayouts = uILayoutDesignerManager.GetAvailableLayouts(LayoutDesigner.LayoutType.Contact);
+				LayoutDesigner.LayoutFileInfo[] availableLayouts = layoutDesignerManager.GetAvailableLayouts(LayoutDesigner.LayoutType.Contact);
 				for (int i = 0; i < availableLayouts.Length; i++)
 				{
-					string data = availableLayouts[i].fileName;
-					if (Path.GetFileNameWithoutExtension(data).EndsWith("WorldCard", StringComparison.CurrentCultureIgnoreCase))
+					if (Path.GetFileNameWithoutExtension(availableLayouts[i].fileName).EndsWith("WorldCard", StringComparison.CurrentCultureIgnoreCase))
 					{
 						// Set the layout found
-						uILayoutDesignerManager.SetCurrentLayout(availableLayouts[i]);
+						layoutDesignerManager.SetCurrentLayout(availableLayouts[i]);
 						// The first available layout whose name ends with the suffix wins, and the
 						// rest are ignored.
 						return;
